@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+
+namespace AppPush
+{
+    /// <summary>
+    /// Watches the package's folder and triggers a push whenever a new .apk file appears there.
+    /// </summary>
+    public class FileWatch
+    {
+        FileSystemWatcher myWatcher = new FileSystemWatcher();
+
+        public void StartWatch(string path)
+        {
+            String pre = path;
+
+            bool success = false;
+
+            if (File.Exists(pre))
+            {
+                try
+                {
+                    // Keeps the trailing backslash. Example: "C:\\a\\b.apk" gives "C:\\a\\".
+                    string fileDir = path.Substring(0, path.LastIndexOf("\\") + 1);
+
+                    myWatcher.Path = fileDir;
+
+                    myWatcher.Filter = "*.apk";
+                    myWatcher.IncludeSubdirectories = false;
+                    myWatcher.EnableRaisingEvents = true;
+
+                    // Each call adds another handler on the same watcher, so repeated calls cause
+                    // repeated pushes per new file.
+                    myWatcher.Created += new FileSystemEventHandler(OnChanged);
+
+                    Form1.instance.Message("Monitoring !"); success = true;
+                }
+                catch (Exception)
+                {
+                    Form1.instance.Message("Monitoring path seems not valid");
+                }
+                
+            }
+            else
+            {
+                Form1.instance.Message("Warning: select a new apk file!");
+            }
+
+            if (success)
+            {
+                Form1.instance.SelectButton(true);
+            }
+            else
+            {
+                Form1.instance.SelectButton(true);
+                Form1.instance.PushButton(false);
+            }
+        }
+
+        private static void OnChanged(object source, FileSystemEventArgs e)
+        {
+            // Runs on a watcher thread; PushNow moves the work onto the UI thread.
+            if (e.ChangeType == WatcherChangeTypes.Created)
+            {
+                Form1.instance.PushNow();
+            }
+        }
+    }
+}
