@@ -40,10 +40,10 @@ namespace AppPush
           
             string appPath = System.Windows.Forms.Application.ExecutablePath;
 
-            appPath = appPath.Substring(0, appPath.LastIndexOf("\\"));
+            appPath = appPath.Substring(0, appPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
             // The settings file lives beside the executable, not in the working directory.
-            mySettings.SaveDirectory(appPath + "\\PushAppSettings.xml");
+            mySettings.SaveDirectory(appPath + System.IO.Path.DirectorySeparatorChar + "PushAppSettings.xml");
 
             mySettings.Load();
 
