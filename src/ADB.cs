@@ -207,13 +207,13 @@ namespace AppPush
 
             processInfo.process.Exited += new EventHandler(AdbProcess_PushDone);
 
-            processInfo.process.Start();
-
-            // Recorded before the exit handler can look it up, though Exited could fire first for
-            // a very short install.
+            // Recorded and counted before Start, so the exit handler finds it even for a very
+            // short install.
             processList.Add(processInfo);
 
             busyCount++;
+
+            processInfo.process.Start();
         }
         /// <summary>
         /// Matches the exiting process back to its device name. Example: 3 devices, after the first
