@@ -10,6 +10,15 @@ namespace AppPush
     {
         FileSystemWatcher myWatcher = new FileSystemWatcher();
 
+        /// <summary>
+        /// The handler is added once here, so choosing another package does not add a second push
+        /// per new file.
+        /// </summary>
+        public FileWatch()
+        {
+            myWatcher.Created += new FileSystemEventHandler(OnChanged);
+        }
+
         public void StartWatch(string path)
         {
             String pre = path;
@@ -20,18 +29,14 @@ namespace AppPush
             {
                 try
                 {
-                    // Keeps the trailing backslash. Example: "C:\\a\\b.apk" gives "C:\\a\\".
-                    string fileDir = path.Substring(0, path.LastIndexOf("\\") + 1);
+                    // Keeps the trailing separator. Example: "C:\\a\\b.apk" gives "C:\\a\\" on Windows.
+                    string fileDir = path.Substring(0, path.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 
                     myWatcher.Path = fileDir;
 
                     myWatcher.Filter = "*.apk";
                     myWatcher.IncludeSubdirectories = false;
                     myWatcher.EnableRaisingEvents = true;
-
-                    // Each call adds another handler on the same watcher, so repeated calls cause
-                    // repeated pushes per new file.
-                    myWatcher.Created += new FileSystemEventHandler(OnChanged);
 
                     Form1.instance.Message("Monitoring !"); success = true;
                 }
@@ -60,7 +65,7 @@ namespace AppPush
         private static void OnChanged(object source, FileSystemEventArgs e)
         {
             // Runs on a watcher thread; PushNow moves the work onto the UI thread.
-            if (e.ChangeType == WatcherChangeTypes.Created)
+            if (e.ChangeType == WatcherChangeTypes.Created && Form1.instance.mySettings.autoPush)
             {
                 Form1.instance.PushNow();
             }

@@ -10,7 +10,7 @@ namespace AppPush
 
         FileWatch myFileWatch = new FileWatch();
         
-        PushSettings mySettings = new PushSettings();
+        internal PushSettings mySettings = new PushSettings();
 
         ADB deviceHandler = new ADB();
 

@@ -84,9 +84,11 @@ namespace AppPush
             {
                 XmlSerializer ser = new XmlSerializer(typeof(Settings));
                 // A missing file makes this throw, which is how a first run reaches InitNew.
-                FileStream fs = File.Open(workPath, FileMode.Open);
-                savedSettings = ser.Deserialize(fs) as Settings;
-                fs.Close();
+                // Closed even when Deserialize throws, so InitNew can rewrite the file.
+                using (FileStream fs = File.Open(workPath, FileMode.Open))
+                {
+                    savedSettings = ser.Deserialize(fs) as Settings;
+                }
              }
             catch (Exception)
             {

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using NUnit.Framework;
 
 namespace AppPush.Tests
@@ -72,10 +73,10 @@ namespace AppPush.Tests
 
         static PushSettings.Settings ReadSettings()
         {
-            PushSettings settings = new PushSettings();
-            settings.SaveDirectory(settingsFile);
-            settings.Load();
-            return settings.savedSettings;
+            using (FileStream file = File.OpenRead(settingsFile))
+            {
+                return (PushSettings.Settings)new XmlSerializer(typeof(PushSettings.Settings)).Deserialize(file);
+            }
         }
 
         static void WriteSettings(string apkPath, bool autoPush, params string[] checkedSerials)
@@ -94,9 +95,13 @@ namespace AppPush.Tests
             settings.Save();
         }
 
+        /// <summary>
+        /// Each test gets its own package folder, so watchers left by earlier tests' forms stay
+        /// quiet.
+        /// </summary>
         static string MakeApk(string name)
         {
-            string folder = Path.Combine(testDir, "packages");
+            string folder = Path.Combine(Path.Combine(testDir, "packages"), TestContext.CurrentContext.Test.Name);
             Directory.CreateDirectory(folder);
             string path = Path.Combine(folder, name);
             File.WriteAllText(path, name);
@@ -124,15 +129,61 @@ namespace AppPush.Tests
             return listed;
         }
 
-        static void WaitFor(Func<bool> condition)
+        /// <summary>
+        /// Clicks Select and, once the file dialog is up, types the path into its file name box and
+        /// clicks Open, as a user would.
+        /// </summary>
+        void ChooseFile(string path)
         {
-            DateTime end = DateTime.Now.AddSeconds(20);
-            while (!condition() && DateTime.Now < end)
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 200;
+            timer.Tick += (sender, e) =>
+            {
+                Form dialog = null;
+                foreach (Form open in Application.OpenForms)
+                {
+                    if (open != form && open.Text == "Open")
+                    {
+                        dialog = open;
+                    }
+                }
+                if (dialog == null)
+                {
+                    return;
+                }
+                timer.Stop();
+                Button openButton = null;
+                foreach (Control control in dialog.Controls)
+                {
+                    ComboBox box = control as ComboBox;
+                    if (box != null && box.DropDownStyle == ComboBoxStyle.DropDown)
+                    {
+                        box.Text = path;
+                    }
+                    if (control is Button && control.Text == "Open")
+                    {
+                        openButton = (Button)control;
+                    }
+                }
+                openButton.PerformClick();
+            };
+            timer.Start();
+            Find<Button>("selectButton").PerformClick();
+            timer.Dispose();
+        }
+
+        /// <summary>
+        /// Runs the form's events until the condition holds or the time runs out.
+        /// </summary>
+        static bool Pump(Func<bool> until, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!until() && DateTime.Now < end)
             {
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
-            Assert.IsTrue(condition());
+            return until();
         }
 
         [Test]
@@ -168,7 +219,7 @@ namespace AppPush.Tests
             List<string> checkedDevices;
             CollectionAssert.AreEqual(new[] { "R58M40", "emulator-5554" }, ListedDevices(out checkedDevices));
             CollectionAssert.AreEqual(new[] { "emulator-5554" }, checkedDevices);
-            WaitFor(() => Find<Button>("selectButton").Enabled);
+            Assert.IsTrue(Pump(() => Find<Button>("selectButton").Enabled, 20000));
 
             Directory.CreateDirectory(Path.Combine(devicesDir, "0123ABCD"));
             Find<Button>("buttonRefresh").PerformClick();
@@ -180,10 +231,9 @@ namespace AppPush.Tests
         [Test]
         public void WithoutAdbWarnsAndTurnsSelectAndPushOff()
         {
-            string emptyDir = Path.Combine(testDir, "packages");
-            Directory.CreateDirectory(emptyDir);
-            Environment.CurrentDirectory = emptyDir;
-            WriteSettings(MakeApk("app.apk"), true);
+            string apk = MakeApk("app.apk");
+            Environment.CurrentDirectory = Path.GetDirectoryName(apk);
+            WriteSettings(apk, true);
             StartForm();
 
             Assert.AreEqual("WARNING please run AppPush\nfrom the adb folder", Status);
@@ -203,14 +253,95 @@ namespace AppPush.Tests
             StartForm();
             Find<CheckedListBox>("deviceList").SetItemChecked(2, true);
 
+            Assert.IsTrue(Find<Button>("pushButton").Enabled);
             Find<Button>("pushButton").PerformClick();
 
-            WaitFor(() => Find<ProgressBar>("progressBar1").Value == 100);
+            Assert.IsTrue(Pump(() => Find<ProgressBar>("progressBar1").Value == 100, 20000));
             StringAssert.EndsWith(" --> done", Status);
             Assert.IsTrue(Installed("A1", apk));
             Assert.IsTrue(Installed("C3", apk));
             Assert.IsFalse(Installed("B2", apk));
             Assert.AreEqual(2, ReadSettings().deviceListSettings.Count);
+        }
+
+        [Test]
+        public void SelectAcceptsAnApkAndRefusesOtherFiles()
+        {
+            string notes = MakeApk("notes.txt");
+            string apk = MakeApk("app.apk");
+            StartForm();
+
+            ChooseFile(notes);
+            Assert.AreEqual("Please select an apk file !", Status);
+            Assert.IsFalse(Find<Button>("pushButton").Enabled);
+
+            ChooseFile(apk);
+            Assert.AreEqual("Apk path ok, monitoring!", Status);
+            Assert.IsTrue(Find<Button>("pushButton").Enabled);
+            Assert.AreEqual(apk, Find<Label>("fileNameDisplay").Text);
+            Assert.AreEqual(apk, ReadSettings().apkPath);
+        }
+
+        [Test]
+        public void NewApkPushesOnceOnlyWhileAutoPushIsChecked()
+        {
+            Directory.CreateDirectory(Path.Combine(devicesDir, "A1"));
+            WriteSettings(MakeApk("first.apk"), true, "A1");
+            string apk = MakeApk("second.apk");
+            StartForm();
+            ChooseFile(apk);
+
+            // Every push re-queries the devices and re-checks A1, raising ItemCheck once.
+            int pushes = 0;
+            Find<CheckedListBox>("deviceList").ItemCheck += (sender, e) => pushes++;
+
+            MakeApk("build1.apk");
+            Assert.IsTrue(Pump(() => Installed("A1", apk) && Find<ProgressBar>("progressBar1").Value == 100, 20000));
+            Pump(() => false, 1500);
+            Assert.AreEqual(1, pushes);
+
+            File.Delete(Path.Combine(Path.Combine(devicesDir, "A1"), "second.apk"));
+            Find<CheckBox>("autoPushcheckBox").Checked = false;
+            MakeApk("build2.apk");
+            Pump(() => false, 1500);
+            Assert.AreEqual(1, pushes);
+            Assert.IsFalse(Installed("A1", apk));
+        }
+
+        [Test]
+        public void SettingsComeBackAtTheNextStart()
+        {
+            Directory.CreateDirectory(Path.Combine(devicesDir, "A1"));
+            Directory.CreateDirectory(Path.Combine(devicesDir, "B2"));
+            string apk = MakeApk("app.apk");
+            StartForm();
+            ChooseFile(apk);
+            Find<CheckedListBox>("deviceList").SetItemChecked(1, true);
+            Find<Button>("buttonRefresh").PerformClick();
+            Find<CheckBox>("autoPushcheckBox").Checked = false;
+            form.Location = new Point(40, 50);
+            form.Close();
+
+            StartForm();
+
+            Assert.AreEqual(apk, Find<Label>("fileNameDisplay").Text);
+            Assert.IsTrue(Find<Button>("pushButton").Enabled);
+            Assert.IsFalse(Find<CheckBox>("autoPushcheckBox").Checked);
+            List<string> checkedDevices;
+            ListedDevices(out checkedDevices);
+            CollectionAssert.AreEqual(new[] { "B2" }, checkedDevices);
+            Assert.AreEqual(new Point(40, 50), form.Location);
+        }
+
+        [Test]
+        public void MalformedSettingsFileStartsFromDefaults()
+        {
+            File.WriteAllText(settingsFile, "<Settings><apkPath>broken");
+            StartForm();
+
+            Assert.AreEqual("c:", Find<Label>("fileNameDisplay").Text);
+            Assert.IsTrue(Find<CheckBox>("autoPushcheckBox").Checked);
+            Assert.AreEqual("c:", ReadSettings().apkPath);
         }
     }
 }
