@@ -20,6 +20,8 @@ namespace AppPush.Tests
 
         static readonly string devicesDir = Path.Combine(testDir, "devices");
 
+        static readonly string packagesDir = Path.Combine(testDir, "packages");
+
         // Form1 keeps its settings beside Application.ExecutablePath, which here is the runner's.
         static readonly string settingsFile = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "PushAppSettings.xml");
 
@@ -37,9 +39,9 @@ namespace AppPush.Tests
             }
             Directory.CreateDirectory(devicesDir);
 
-            if (Directory.Exists(Path.Combine(testDir, "packages")))
+            if (Directory.Exists(packagesDir))
             {
-                Directory.Delete(Path.Combine(testDir, "packages"), true);
+                Directory.Delete(packagesDir, true);
             }
         }
 
@@ -101,7 +103,7 @@ namespace AppPush.Tests
         /// </summary>
         static string MakeApk(string name)
         {
-            string folder = Path.Combine(Path.Combine(testDir, "packages"), TestContext.CurrentContext.Test.Name);
+            string folder = Path.Combine(packagesDir, TestContext.CurrentContext.Test.Name);
             Directory.CreateDirectory(folder);
             string path = Path.Combine(folder, name);
             File.WriteAllText(path, name);
