@@ -50,26 +50,31 @@ namespace AppPush
             // started last.
             adbProcess = GetProcess("devices");
 
-            try
+            // Held until the list is built, so AdbProcess_Exited neither closes the process while
+            // it is read nor checks the previous list.
+            lock (this)
             {
-                adbProcess.Exited += new EventHandler(AdbProcess_Exited);
-                adbProcess.Start();
+                try
+                {
+                    adbProcess.Exited += new EventHandler(AdbProcess_Exited);
+                    adbProcess.Start();
 
-                StreamReader reader = adbProcess.StandardOutput;
+                    StreamReader reader = adbProcess.StandardOutput;
             
-                // ReadToEnd blocks until adb closes its output, so the device list is complete
-                // before this returns.
-                output = reader.ReadToEnd();
-                devices =  BuildList(output);
-            }
-            catch (Exception)
-            {
-                // Start throws when adb.exe cannot be found, since the bare file name is resolved
-                // against the working directory and PATH.
-                Form1.instance.Message("WARNING please run AppPush\nfrom the adb folder");
+                    // ReadToEnd blocks until adb closes its output, so the device list is complete
+                    // before this returns.
+                    output = reader.ReadToEnd();
+                    devices =  BuildList(output);
+                }
+                catch (Exception)
+                {
+                    // Start throws when adb.exe cannot be found, since the bare file name is
+                    // resolved against the working directory and PATH.
+                    Form1.instance.Message("WARNING please run AppPush\nfrom the adb folder");
 
-                Form1.instance.SelectButton(false);
-                Form1.instance.PushButton(false);
+                    Form1.instance.SelectButton(false);
+                    Form1.instance.PushButton(false);
+                }
             }
         }
 
@@ -79,12 +84,15 @@ namespace AppPush
         /// </summary>
         void AdbProcess_Exited(object sender, EventArgs e)
         {
-            adbProcess.Close();
-
-            if (devices.Count > 0)
+            lock (this)
             {
-                Form1.instance.SelectButton(true);
-            } 
+                adbProcess.Close();
+
+                if (devices.Count > 0)
+                {
+                    Form1.instance.SelectButton(true);
+                } 
+            }
         }
 
         /// <summary>
@@ -208,10 +216,13 @@ namespace AppPush
             processInfo.process.Exited += new EventHandler(AdbProcess_PushDone);
 
             // Recorded and counted before Start, so the exit handler finds it even for a very
-            // short install.
-            processList.Add(processInfo);
+            // short install; the lock keeps this apart from exit handlers already running.
+            lock (this)
+            {
+                processList.Add(processInfo);
 
-            busyCount++;
+                busyCount++;
+            }
 
             processInfo.process.Start();
         }
@@ -221,22 +232,29 @@ namespace AppPush
         /// </summary>
         void AdbProcess_PushDone(object sender, EventArgs e)
         {
-            for (int i = 0; i < processList.Count; i++ )
+            // Installs can exit together on separate threads; one at a time, so no decrement is
+            // lost.
+            lock (this)
             {
-                if (processList[i].process == (Process)sender)
+                for (int i = 0; i < processList.Count; i++ )
                 {
-                    Form1.instance.Message(processList[i].name + " --> done");
-                    busyCount--;
+                    if (processList[i].process == (Process)sender)
+                    {
+                        Form1.instance.Message(processList[i].name + " --> done");
+                        busyCount--;
 
-                    float percent = 1 - ((float)busyCount / (float)selectedListCount);
+                        float percent = 1 - ((float)busyCount / (float)selectedListCount);
 
-                    Form1.instance.UpdateProgress(percent);
+                        Form1.instance.UpdateProgress(percent);
 
-                    break;
+                        processList.RemoveAt(i);
+
+                        break;
+                    }
                 }
             }
            
-            adbProcess.Close();
+            ((Process)sender).Close();
             Done = true;
         }
 

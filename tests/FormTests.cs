@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -264,6 +265,12 @@ namespace AppPush.Tests
             Assert.IsTrue(Installed("C3", apk));
             Assert.IsFalse(Installed("B2", apk));
             Assert.AreEqual(2, ReadSettings().deviceListSettings.Count);
+
+            // Each finished install is closed and dropped from the handler's list.
+            const BindingFlags field = BindingFlags.Instance | BindingFlags.NonPublic;
+            object adb = typeof(Form1).GetField("deviceHandler", field).GetValue(form);
+            System.Collections.IList running = (System.Collections.IList)typeof(ADB).GetField("processList", field).GetValue(adb);
+            Assert.IsTrue(Pump(() => running.Count == 0, 5000));
         }
 
         [Test]
