@@ -16,16 +16,14 @@ namespace AppPush
         /// </summary>
         public FileWatch()
         {
-            myWatcher.Created += new FileSystemEventHandler(OnChanged);
+            myWatcher.Created += new FileSystemEventHandler(OnCreated);
         }
 
         public void StartWatch(string path)
         {
-            String pre = path;
-
             bool success = false;
 
-            if (File.Exists(pre))
+            if (File.Exists(path))
             {
                 try
                 {
@@ -62,7 +60,7 @@ namespace AppPush
             }
         }
 
-        private static void OnChanged(object source, FileSystemEventArgs e)
+        private static void OnCreated(object source, FileSystemEventArgs e)
         {
             // Runs on a watcher thread; PushNow moves the work onto the UI thread.
             if (e.ChangeType == WatcherChangeTypes.Created && Form1.instance.mySettings.autoPush)
