@@ -238,12 +238,12 @@ namespace AppPush
             {
                 for (int i = 0; i < processList.Count; i++ )
                 {
-                    if (processList[i].process == (Process)sender)
+                    if (processList[i].process == sender)
                     {
                         Form1.instance.Message(processList[i].name + " --> done");
                         busyCount--;
 
-                        float percent = 1 - ((float)busyCount / (float)selectedListCount);
+                        float percent = 1 - ((float)busyCount / selectedListCount);
 
                         Form1.instance.UpdateProgress(percent);
 

@@ -261,7 +261,7 @@ namespace AppPush
                 return;
             }
 
-            statusText.Text = (string)message;
+            statusText.Text = message;
         }
 
         internal void UpdateProgress(float progress)
