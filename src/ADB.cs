@@ -120,23 +120,23 @@ namespace AppPush
         /// Expects adb's "devices" output: a header line, then "serial&lt;TAB&gt;state" lines, all
         /// ending in CRLF. Example: "List...\r\nabc\tdevice\r\n\r\n" gives ["abc"].
         /// </summary>
-        List<string> BuildList(string stream)
+        List<string> BuildList(string text)
         {
             List<string> output = new List<string>();
 
             // Drops the header line.
-            int startIndex = stream.IndexOf("\r\n");
-            stream = stream.Substring(startIndex + 2);
+            int startIndex = text.IndexOf("\r\n");
+            text = text.Substring(startIndex + 2);
 
-            while (stream.Length > 0)
+            while (text.Length > 0)
             {
                 // Each remaining line must end in CRLF; a final line without one makes Substring
                 // throw here.
-                int index = stream.IndexOf("\r\n");
+                int index = text.IndexOf("\r\n");
 
-                string currentLine = stream.Substring(0, index);
+                string currentLine = text.Substring(0, index);
             
-                stream = stream.Substring(currentLine.Length + 2);
+                text = text.Substring(currentLine.Length + 2);
 
                 int tabPos = currentLine.IndexOf('\t');
 
@@ -208,8 +208,8 @@ namespace AppPush
         {
             ProcessInfo processInfo = new ProcessInfo();
 
-            string com = "-s " + devices[deviceIndex] + " install \"" + path + "\"";
-            processInfo.process = GetProcess(com);
+            string command = "-s " + devices[deviceIndex] + " install \"" + path + "\"";
+            processInfo.process = GetProcess(command);
 
             processInfo.name = devices[deviceIndex];
 
