@@ -43,7 +43,7 @@ namespace AppPush
             appPath = appPath.Substring(0, appPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
             // The settings file lives beside the executable, not in the working directory.
-            mySettings.SaveDirectory(appPath + System.IO.Path.DirectorySeparatorChar + "PushAppSettings.xml");
+            mySettings.SetSavePath(appPath + System.IO.Path.DirectorySeparatorChar + "PushAppSettings.xml");
 
             mySettings.Load();
 

@@ -122,7 +122,7 @@ namespace AppPush
             }
         }
 
-        public void SaveDirectory(string path)
+        public void SetSavePath(string path)
         {
             workPath = path;
         }
@@ -151,7 +151,7 @@ namespace AppPush
         /// </summary>
         internal void SetState(string deviceSerial, bool checkedState)
         {
-            bool nameFound = true;
+            bool nameMissing = true;
 
             for (int i = 0; i < savedSettings.deviceListSettings.Count; i++)
             {
@@ -163,11 +163,11 @@ namespace AppPush
                         // skipped for this pass.
                         savedSettings.deviceListSettings.RemoveAt(i);
                     }
-                    nameFound = false;
+                    nameMissing = false;
                 }
             }
 
-            if ( nameFound & checkedState)
+            if ( nameMissing & checkedState)
             {
                 savedSettings.deviceListSettings.Add(new DeviceListSettings());
                 savedSettings.deviceListSettings[savedSettings.deviceListSettings.Count - 1].name = deviceSerial;

@@ -85,7 +85,7 @@ namespace AppPush.Tests
         static void WriteSettings(string apkPath, bool autoPush, params string[] checkedSerials)
         {
             PushSettings settings = new PushSettings();
-            settings.SaveDirectory(settingsFile);
+            settings.SetSavePath(settingsFile);
             settings.apkPath = apkPath;
             settings.autoPush = autoPush;
             settings.savedSettings.deviceListSettings = new List<PushSettings.DeviceListSettings>();
